@@ -103,6 +103,7 @@ namespace WPFExcelReport
                 tableUI.Columns.Add("WBENTDATE", typeof(string));
                 tableUI.Columns.Add("VKDATE", typeof(string));
                 dwUI = tableUI.NewRow();
+                setANINFOR.ReadXmlSchema(FormatReport.GetReportName("ABINFON.xsd"));
 
 
 

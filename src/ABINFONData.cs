@@ -43,7 +43,8 @@ namespace WPFExcelReport
             setUI = _setUI;
         }
         /// <summary>
-        /// dwABPOS is not read; the query is fixed and takes no filters. On any error it logs and
+        /// dwABPOS holds the conditions: ARTICLE (blank for all), CUSTOMER (00000000 for all), the
+        /// delivery dates WBSRTDATE to WBENTDATE and the entry date VKDATE. On any error it logs and
         /// returns an empty DataSet, so callers see no rows instead of an exception.
         /// </summary>
         public DataSet GetABPOS(DataRow dwABPOS)
@@ -80,6 +81,20 @@ namespace WPFExcelReport
                 " WHERE VKPSA<>'AJ' AND VKPERL<>'J' " +
                     " AND VKPAUFKRS='11' " +
                     " AND ABPERLKZ=' '";
+                if (dwABPOS["ARTICLE"].ToString() != "")
+                {
+                    sql = sql + " AND P.ABPART LIKE :ARTICLE||'%'";
+                    orlsqlABPOS.Parameters.Add("ARTICLE", OracleType.NVarChar).Value = dwABPOS["ARTICLE"];
+                }
+                if (dwABPOS["CUSTOMER"].ToString() != "00000000")
+                {
+                    sql = sql + " AND VKPKUNDNR=:CUSTOMER";
+                    orlsqlABPOS.Parameters.Add("CUSTOMER", OracleType.NVarChar).Value = dwABPOS["CUSTOMER"];
+                }
+                sql = sql + " AND VKPLIEFTERM>=:WBSRTDATE AND VKPLIEFTERM<=:WBENTDATE AND VKPNEUDAT<=:VKDATE";
+                orlsqlABPOS.Parameters.Add("WBSRTDATE", OracleType.NVarChar).Value = dwABPOS["WBSRTDATE"];
+                orlsqlABPOS.Parameters.Add("WBENTDATE", OracleType.NVarChar).Value = dwABPOS["WBENTDATE"];
+                orlsqlABPOS.Parameters.Add("VKDATE", OracleType.NVarChar).Value = dwABPOS["VKDATE"];
                 // The ordering keeps the lines of one sales order together in the grid and in the
                 // export.
                 sql = sql + " ORDER BY VKPAUFKRS,VKPAUFLFD,VKPAUFPOS"; 
@@ -151,9 +166,9 @@ namespace WPFExcelReport
                             imonth = Convert.ToInt16(GB2312.Substring(4, 2));
                             iday = Convert.ToInt16(GB2312.Substring(6, 2));
                             dt = new DateTime(iyear, imonth, iday);
-                            // The value is floored, so a date later today gives -1 and past dates
-                            // give negative numbers.
-                            dwINABPOS["REMAINDAYS"] = Math.Floor((dt.Subtract(DateTime.Now)).TotalDays).ToString();
+                            // Whole days from today: today gives 0, tomorrow 1 and past dates
+                            // negative numbers.
+                            dwINABPOS["REMAINDAYS"] = (dt.Subtract(DateTime.Today)).Days.ToString();
                         }
 
 

@@ -35,8 +35,6 @@ namespace WPFExcelReport
         public void WriteExcelReport(string strType)
         {
             DataTable dtExcel= dsSource.Tables[0];
-            //创建excel引擎
-            exAgent = new ExcelAgent();
             // The "_1" template is preferred; the plain template is the fallback when the first
             // file is not found.
             string fileName = "ABINFON_G08_1.xlsx";
@@ -106,11 +104,10 @@ namespace WPFExcelReport
 
                     string UserName;
                     UserName = dicParamater["UserName"].ToString();
-                    var i = 2;
+                    var i = 1;
                     // Month and day are not zero padded, so 5 March 2024 yields ABINFON202435. The
-                    // first report of the day has no suffix; later ones start at _2, because _1 is
-                    // never checked.
-                    if (System.IO.File.Exists(str + "\\" + "ABINFON" + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + "_" + UserName + "_" + i + ".xlsx"))
+                    // first report of the day has no suffix; later ones get _2, _3 and so on.
+                    if (System.IO.File.Exists(str + "\\" + "ABINFON" + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + "_" + UserName + ".xlsx"))
                     {
                         do
                         {
@@ -174,8 +171,8 @@ namespace WPFExcelReport
                 //序号
                 this.exAgent.WriteData(dwABPOS["SEQNUMBER"], irow, 1);
                 this.exAgent.WriteData(dwABPOS["ARTICLE"], irow, 2);
-                this.exAgent.WriteData(dwABPOS["ABPKDFARBE"], irow, 3);
-                this.exAgent.WriteData(dwABPOS["CUSTOMER"], irow, 5);
+                this.exAgent.WriteData(dwABPOS["ABPFARBE"], irow, 3);
+                this.exAgent.WriteData(dwABPOS["KDKUNDNA"], irow, 5);
                 this.exAgent.WriteData(dwABPOS["VKPMENGE1"], irow, 8);
                 this.exAgent.WriteData(dwABPOS["VKPZUGET"], irow, 9);
                 this.exAgent.WriteData(dwABPOS["ABPBESCHICH"], irow, 10);
