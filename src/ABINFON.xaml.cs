@@ -291,16 +291,30 @@ namespace WPFExcelReport
         {
             //通过Excel引擎程序
             //无论如何先写报表
-            string strType = "DirectPrint";
-            GenerateReport(strType);
+            try
+            {
+                string strType = "DirectPrint";
+                GenerateReport(strType);
+            }
+            catch (Exception err)
+            {
+                Tracer.Error(err.StackTrace, err);
+            }
         }
 
         private void btnPrintPreview_Click(object sender, RoutedEventArgs e)
         {
             //通过Excel引擎程序
             //无论如何先写报表
-            string strType = "OpenExcel";
-            GenerateReport(strType);
+            try
+            {
+                string strType = "OpenExcel";
+                GenerateReport(strType);
+            }
+            catch (Exception err)
+            {
+                Tracer.Error(err.StackTrace, err);
+            }
 
         }
          
