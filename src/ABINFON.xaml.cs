@@ -327,29 +327,25 @@ namespace WPFExcelReport
         public void GenerateReport(string PrintType)
         {
 
-            System.Diagnostics.Process[] processname = System.Diagnostics.Process.GetProcessesByName("EXCEL");
-
             using (LongOperation
                 lp = new LongOperation(this, "读取符合条件的记录"))
             {
                 
                 DataRow dwExsit = null;
-                bool IDataRow = false; 
+                bool isNewRow = false; 
                 
                 foreach (DataRow dwnew in setUI.Tables[0].Rows)
                 {
-                    // The variable names are swapped, but each is compared with the matching
-                    // column, so the match is still by VKPAUFNUM and FORDERNUM.
-                    var FORDERNUM = dwnew["VKPAUFNUM"].ToString();
-                    var VKPAUFNUM = dwnew["FORDERNUM"].ToString();
-                    var query5 = from db in setANINFOR.Tables[0].AsEnumerable().Cast<DataRow>()
-                                 where db["VKPAUFNUM"].ToString() == FORDERNUM
-                                       && db["FORDERNUM"].ToString() == VKPAUFNUM
-                                 select db;
+                    var VKPAUFNUM = dwnew["VKPAUFNUM"].ToString();
+                    var FORDERNUM = dwnew["FORDERNUM"].ToString();
+                    var query = from db in setANINFOR.Tables[0].AsEnumerable()
+                                where db["VKPAUFNUM"].ToString() == VKPAUFNUM
+                                      && db["FORDERNUM"].ToString() == FORDERNUM
+                                select db;
                     // If several rows match, the last one is updated.
-                    if (query5.Count() > 0)
+                    if (query.Count() > 0)
                     {
-                        foreach (DataRow dwitem in query5)
+                        foreach (DataRow dwitem in query)
                         {
 
                             dwExsit = dwitem;
@@ -358,7 +354,7 @@ namespace WPFExcelReport
                     }
                     else
                     {
-                        IDataRow = true;
+                        isNewRow = true;
                         dwExsit = setANINFOR.Tables[0].NewRow();
                     }
 
@@ -374,9 +370,9 @@ namespace WPFExcelReport
                         }
 
                     }
-                    if (IDataRow)
+                    if (isNewRow)
                     {
-                        IDataRow = false;
+                        isNewRow = false;
                         setANINFOR.Tables[0].Rows.Add(dwExsit);
                     }
 
