@@ -279,12 +279,10 @@ namespace WPFExcelReport
             // The copy must come from a clone of the same table so that ItemArray lines up column
             // for column.
             dwToSolelyLook.ItemArray = dwABPOS.ItemArray;
-            DataSet setDB = new DataSet();
 
             ABPOS = dwToSolelyLook["ABPAUFKRS"].ToString() + "." + dwToSolelyLook["ABPAUFLFD"].ToString() + "." + dwToSolelyLook["ABPAUFPOS"].ToString();
             this.Name = ABPOS;
             double GRALENG = 0;
-            double FACTLENG = 0;
             Tracer.Verbose(this.ThreadID.ToString(), "查询开始:[" + this.ThreadID.ToString() + "] :" + ABPOS);
             try
             {
@@ -321,7 +319,6 @@ namespace WPFExcelReport
                 double BEAMALENG = 0, SBEAMLENG = 0, PLANGRALENG = 0, GRALENGEDIT = 0;
                 //计划织造下机计划完成
                 string strABPAUFART = "";
-                int iyear9 = 0, imonth9 = 0, iday9 = 0;
                 AB45AV95DataIN abin45 = new AB45AV95DataIN();
                 abin45.proxy = this.proxy;
                 abin45.OracleDB = this.OracleDB;
@@ -342,30 +339,28 @@ namespace WPFExcelReport
                 }
 
                 PLANGRALENG = Convert.ToDouble(dwToSolelyLook["FPLANLENG"].ToString());
-                SBEAMLENG = Convert.ToDouble(dwToSolelyLook["BEAMALENG"].ToString());
+                BEAMALENG = Convert.ToDouble(dwToSolelyLook["BEAMALENG"].ToString());
                 // Guarding on zero avoids dividing by zero; the ratio is rounded to 3 places, for
                 // example 1050/1000 gives 1.05.
                 if (PLANGRALENG > 0)
                 {
-                    dwToSolelyLook["PLANFNVWDIFF"] = Math.Round(SBEAMLENG / PLANGRALENG, 3);
+                    dwToSolelyLook["PLANFNVWDIFF"] = Math.Round(BEAMALENG / PLANGRALENG, 3);
                 }
 
-                // These two reads cross the names: BEAMALENG takes SBEAMLENG and SBEAMLENG took
-                // BEAMALENG above. VWDIFFAP depends on this order.
-                BEAMALENG = Convert.ToDouble(dwToSolelyLook["SBEAMLENG"].ToString());
+                SBEAMLENG = Convert.ToDouble(dwToSolelyLook["SBEAMLENG"].ToString());
                 GRALENG = Convert.ToDouble(dwToSolelyLook["GRALENG"].ToString());
                 //计划实际下机计划完成
 
                 GRALENGEDIT = Convert.ToDouble(dwToSolelyLook["GREIGEPLANLENGTH"].ToString());
 
-                dwToSolelyLook["VWDIFFAP"] = SBEAMLENG - BEAMALENG;
+                dwToSolelyLook["VWDIFFAP"] = BEAMALENG - SBEAMLENG;
                 if (GRALENG > 0)
                 {
-                    dwToSolelyLook["ACTWEAVEIN"] = Math.Round(SBEAMLENG / GRALENG, 2).ToString();
+                    dwToSolelyLook["ACTWEAVEIN"] = Math.Round(BEAMALENG / GRALENG, 2).ToString();
                 }
                 // GRVWDIFF is a percentage: (1000-950)*100/1000 = 5.
-                if (BEAMALENG > 0)
-                    dwToSolelyLook["GRVWDIFF"] = Math.Round(((BEAMALENG - GRALENGEDIT) * 100) / BEAMALENG, 2);
+                if (SBEAMLENG > 0)
+                    dwToSolelyLook["GRVWDIFF"] = Math.Round(((SBEAMLENG - GRALENGEDIT) * 100) / SBEAMLENG, 2);
 
 
 
