@@ -51,19 +51,12 @@ namespace WPFExcelReport
         {
             DataSet set = new DataSet();
             DataSet setDB = new DataSet();
-            DataSet setSap = new DataSet();
-            DataSet setSapX = new DataSet();
             DataTable dtResult = null;
 
             try
             {
                 string sql;
-                string strKUNNR = "0000000000";
-                string strAUART = "";
-                string strVKORG = "11";
-                string strWERKS = "D901";
-                decimal decVKPMENGE1 = 0;
-                string strARTICLE = "";
+                string strColumn;
                 OracleCommand orlsqlABPOS = OracleDB.CreateCommand();
 
                 // Placeholder columns such as FORDERNUM, REMAINDAYS and FNVKDIFF are selected as
@@ -120,51 +113,49 @@ namespace WPFExcelReport
                     // These quantity columns are divided by 100, so a stored 12345 becomes 123.45.
                     base.DivideBy100(dtResult, queue);
 
-                    string UTF8, GB2312, sArticle;
-                    decimal GRALENG = 0;
-                    decimal FACTLENG = 0;
+                    string UTF8, strDate;
                     int iyear;
                     int imonth;
                     int iday;
                     DateTime dt;
                     foreach (System.Data.DataRow dwINABPOS in dtResult.Rows)
                     {
-                        strVKORG = "KDKUNDNA";
+                        strColumn = "KDKUNDNA";
                         // The text was read as single bytes; re-encoding it with ISO-8859-1
                         // recovers the raw bytes, which are then decoded as GB2312 to get readable
                         // Chinese.
-                        byte[] bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strVKORG].ToString().Trim());
+                        byte[] bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strColumn].ToString().Trim());
                         UTF8 = Encoding.GetEncoding("gb2312").GetString(bytesGB2312);
-                        dwINABPOS[strVKORG] = UTF8;
+                        dwINABPOS[strColumn] = UTF8;
 
 
-                        strVKORG = "ABPFARBE";
-                        bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strVKORG].ToString().Trim());
+                        strColumn = "ABPFARBE";
+                        bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strColumn].ToString().Trim());
                         UTF8 = Encoding.GetEncoding("gb2312").GetString(bytesGB2312);
-                        dwINABPOS[strVKORG] = UTF8;
+                        dwINABPOS[strColumn] = UTF8;
 
-                        strVKORG = "VKPPOSTYP";
-                        bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strVKORG].ToString().Trim());
+                        strColumn = "VKPPOSTYP";
+                        bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strColumn].ToString().Trim());
                         UTF8 = Encoding.GetEncoding("gb2312").GetString(bytesGB2312);
-                        dwINABPOS[strVKORG] = UTF8;
+                        dwINABPOS[strColumn] = UTF8;
 
-                        strVKORG = "STDBATCHNO";
-                        bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strVKORG].ToString().Trim());
+                        strColumn = "STDBATCHNO";
+                        bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS[strColumn].ToString().Trim());
                         UTF8 = Encoding.GetEncoding("gb2312").GetString(bytesGB2312);
-                        dwINABPOS[strVKORG] = UTF8;
+                        dwINABPOS[strColumn] = UTF8;
 
                         bytesGB2312 = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwINABPOS["ABPBESCHICH"].ToString().Trim());
                         UTF8 = Encoding.GetEncoding("gb2312").GetString(bytesGB2312);
                         dwINABPOS["ABPBESCHICH"] = UTF8;
 
-                        GB2312 = dwINABPOS["VKPWUTERM"].ToString().Trim();
+                        strDate = dwINABPOS["VKPWUTERM"].ToString().Trim();
                         // VKPWUTERM is parsed as yyyyMMdd, for example 20240315. "0" means no date
                         // and leaves REMAINDAYS at its default of 5.
-                        if (GB2312 != "0")//SAP里会用0表示空的对象
+                        if (strDate != "0")//SAP里会用0表示空的对象
                         {
-                            iyear = Convert.ToInt16(GB2312.Substring(0, 4));
-                            imonth = Convert.ToInt16(GB2312.Substring(4, 2));
-                            iday = Convert.ToInt16(GB2312.Substring(6, 2));
+                            iyear = Convert.ToInt16(strDate.Substring(0, 4));
+                            imonth = Convert.ToInt16(strDate.Substring(4, 2));
+                            iday = Convert.ToInt16(strDate.Substring(6, 2));
                             dt = new DateTime(iyear, imonth, iday);
                             // Whole days from today: today gives 0, tomorrow 1 and past dates
                             // negative numbers.
