@@ -66,8 +66,8 @@ namespace WPFExcelReport
                 }
                 // Ticks keep the temporary name unique across repeated runs, for example
                 // report_638000000000000000.xlsx.
-                string str3 = System.IO.Directory.GetCurrentDirectory() + "\\TempFile" + "\\report_" + DateTime.Now.Ticks.ToString() + ".xlsx";
-                this.exAgent.SaveFile(str3);
+                string strTempFile = System.IO.Directory.GetCurrentDirectory() + "\\TempFile" + "\\report_" + DateTime.Now.Ticks.ToString() + ".xlsx";
+                this.exAgent.SaveFile(strTempFile);
 
 
 
@@ -75,7 +75,6 @@ namespace WPFExcelReport
                 if (this.PrintType == "JustExcel")
                 {
                     //获取excel文件存放目录
-                    System.Reflection.Assembly ass = System.Reflection.Assembly.GetExecutingAssembly();
                     StringDictionary dicMisc = CE_MISC.GetLocalMISCInfo("EXCELDIR");
                     string str = dicMisc["COMPANY"] + "\\" + dicMisc["PROCESS"] + "\\" + "ABINFON";
                     //获取excel文件存放目录
@@ -94,7 +93,7 @@ namespace WPFExcelReport
                     // POPklList folder instead, which is created if missing.
                     if (!System.IO.Directory.Exists(str))
                     {
-                        str = str = dicMisc["POROOTDIR"] + "\\" + dicMisc["POFILEDIR"] + "\\POPklList";
+                        str = dicMisc["POROOTDIR"] + "\\" + dicMisc["POFILEDIR"] + "\\POPklList";
                         if (!System.IO.Directory.Exists(str))
                         {
                             System.IO.Directory.CreateDirectory(str);
@@ -145,9 +144,9 @@ namespace WPFExcelReport
                     //打印文件
                     this.exAgent.Print();
                     // After printing, the temporary copy is no longer needed and is deleted.
-                    if (System.IO.File.Exists(str3))
+                    if (System.IO.File.Exists(strTempFile))
                     {
-                        System.IO.File.Delete(str3);
+                        System.IO.File.Delete(strTempFile);
                     }
                 }
 
@@ -164,7 +163,7 @@ namespace WPFExcelReport
         {
             #region 打印详细内容
 
-            int irow = 2, jcol = 1;
+            int irow = 2;
             //提取详细记录
             foreach (System.Data.DataRow dwABPOS in dtExcel.Rows)
             {
