@@ -140,11 +140,11 @@ namespace WPFExcelReport
 
                 // Customer numbers are left-padded to 8 digits, so "123" becomes "00000123".
                 string CUSTOMER = m_Data.Right("00000000" + txtCustomer.Text.Trim(), 8);
-                dwUI["ARTICLE"] = txtArticle.Text.ToString().Trim();
+                dwUI["ARTICLE"] = txtArticle.Text.Trim();
                 dwUI["CUSTOMER"] = CUSTOMER;
-                string WBSRTDATE = gsendstartdate.Text.ToString().Trim();
-                string WBENTDATE = gsendenddate.Text.ToString().Trim();
-                string VKDATE = openorderdate.Text.ToString().Trim();
+                string WBSRTDATE = gsendstartdate.Text.Trim();
+                string WBENTDATE = gsendenddate.Text.Trim();
+                string VKDATE = openorderdate.Text.Trim();
 
                 string CurDate;
                 
